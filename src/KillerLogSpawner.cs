@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using Unity.Netcode;
+using Unity.Netcode.Components;
+using UnityEngine;
+
+public class KillerLogSpawner : NetworkBehaviour
+{
+
+    [SerializeField] private GameObject LogPrefab;
+    [SerializeField] private Transform logSpawnpoint;
+    private GameObject logInstanced;
+    private GameObject spawnedLog;
+    public List<GameObject> logPositions = new List<GameObject>();
+    private bool logAlreadySpawed = false;
+
+    public override void OnNetworkSpawn()
+    {
+        // Only the server listens for state changes and creates the log.
+        if (!IsServer)
+            return;
+
+        GameStateManager.Instance.gameState.OnValueChanged += HandleGameStateChange;
+    }
+
+    private void HandleGameStateChange(GameState previousValue, GameState newValue)
+    {
+        switch (newValue)
+        {
+            case GameState.GameStarted:
+                // The flag stops a repeated GameStarted from spawning a second log until the
+                // current one is destroyed.
+                if (!logAlreadySpawed)
+                {
+                    SpawnLog();
+                }
+                break;
+            case GameState.ShowingWinner:
+                // Freezes the log in place while the winner is shown.
+                logInstanced.GetComponent<MoveTowardsPositions>().Speed = 0;
+                break;
+
+            case GameState.GameEnded:
+                if (logAlreadySpawed)
+                {
+                    DestroyLog();
+                }
+                break;
+
+        }
+    }
+
+    private void SpawnLog()
+    {
+        GameObject birdly = Instantiate(LogPrefab, logSpawnpoint.position, Quaternion.identity);
+
+        birdly.TryGetComponent(out MoveTowardsPositions moveTowards);
+
+        logInstanced = birdly;
+
+        logAlreadySpawed = true;
+
+        // Waypoints are copied into the mover in list order before the log is spawned on the
+        // network.
+        for (int i = 0; i < logPositions.Count; i++)
+        {
+            moveTowards.positions.Add(logPositions[i]);
+        }
+
+
+        NetworkObject nObj = birdly.GetComponent<NetworkObject>();
+
+        nObj.Spawn(false);
+        
+
+        spawnedLog = birdly;
+
+        // Teleports after spawning so clients start the log at the spawn point instead of
+        // interpolating from elsewhere.
+        birdly.GetComponent<NetworkTransform>().Teleport(logSpawnpoint.position, Quaternion.identity, birdly.transform.localScale);
+
+
+    }
+
+    private void DestroyLog()
+    {
+        if (spawnedLog != null)
+        {
+            // The flags are cleared only when a spawned log is destroyed, which lets the next
+            // GameStarted spawn a new one.
+            if (spawnedLog.GetComponent<NetworkObject>().IsSpawned)
+            {
+                Destroy(spawnedLog);
+                spawnedLog = null;
+                logAlreadySpawed = false;
+            }
+        }
+    }
+
+    public override void OnNetworkDespawn()
+    {
+        // Also runs on clients, where nothing was subscribed, and removing an absent handler has
+        // no effect.
+        GameStateManager.Instance.gameState.OnValueChanged -= HandleGameStateChange;
+    }
+
+
+
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class ModifyPlayerMovement : MonoBehaviour
+{
+    [SerializeField] private Spell spell;
+
+    private PlayerMovement playerMovement;
+
+    private void Start()
+    {
+        WizardPlayer[] players = FindObjectsByType<WizardPlayer>(FindObjectsSortMode.None);
+
+        foreach (var player in players)
+        {
+            if (player.OwnerClientId == spell.OwnerPlayer)
+            {
+                player.TryGetComponent(out PlayerMovement plrMovement);
+                playerMovement = plrMovement;
+                plrMovement.ModifyMaxJumpsInAir(2);
+            }
+        }
+    }
+
+    private void OnDestroy()
+    {
+        playerMovement.ModifyMaxJumpsInAir(1);
+    }
+}
