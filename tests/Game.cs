@@ -33,6 +33,24 @@ public sealed class Game : IDisposable
 
     public void Run(float seconds) => Session.Run(seconds);
 
+    /// <summary>Frames until <paramref name="done"/>, at real time (for code that waits on Task.Delay).</summary>
+    public void RunUntil(Func<bool> done, float realSeconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < realSeconds)
+        {
+            Session.Frame(1f / 60f);
+            System.Threading.Thread.Sleep(5);
+        }
+    }
+
+    /// <summary>Reloads with the mouse gesture once the cooldown is over.</summary>
+    public void Reload()
+    {
+        Run(1.6f);
+        Do("mouse 960 800", "mouse 960 500", "mouse 960 800");
+    }
+
     /// <summary>Each command, then a frame.</summary>
     public void Do(params string[] commands)
     {
