@@ -35,8 +35,12 @@ public class KillerLogSpawner : NetworkBehaviour
                 }
                 break;
             case GameState.ShowingWinner:
-                // Freezes the log in place while the winner is shown.
-                logInstanced.GetComponent<MoveTowardsPositions>().Speed = 0;
+                // Freezes the log in place while the winner is shown; a log that already reached
+                // its last position is gone.
+                if (logInstanced != null)
+                {
+                    logInstanced.GetComponent<MoveTowardsPositions>().Speed = 0;
+                }
                 break;
 
             case GameState.GameEnded:
