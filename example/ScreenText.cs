@@ -68,6 +68,6 @@ public static class ScreenText
 
         PlayerAiming aiming = player.GetComponent<PlayerAiming>();
         Image star = Wiring.Peek<Image>(aiming, "reloadStarImage");
-        output.WriteLine($"reload: {(aiming.IsReloaded ? "reloaded" : Shown(star) ? $"star {star.fillAmount:F2}" : "waiting")}; cursor {Cursor.currentTexture?.name}");
+        output.WriteLine($"reload: {(aiming.IsReloaded ? "reloaded" : Shown(star) ? $"star {star.fillAmount:F2}" : "stroke the mouse down then up")}; cursor {Cursor.currentTexture?.name}");
     }
 }

@@ -32,7 +32,7 @@ public sealed class WizardRaceScene
     public Slider MasterSlider, MusicSlider, SfxSlider;
     public TMP_Text MasterText, MusicText, SfxText;
     public AudioMixer Mixer;
-    public GameObject Spikes, Cannon, MapBounds;
+    public GameObject Spikes, Cannon;
     public CastSpellInDirectionAtIntervals Turret;
 
     private InputReader inputReader;
@@ -68,10 +68,10 @@ public sealed class WizardRaceScene
 
         Ground("LobbyGround", new Vector3(0, 98.5f, 0), new Vector3(40, 1, 40));
         Ground("RaceGround", new Vector3(100, 98.5f, 130), new Vector3(24, 1, 70));
-        MapBounds = Networked("MapBounds", new Vector3(50, 115, 65));
-        MapBounds.layer = LayerMask.NameToLayer("Zone");
-        MapBounds.Add<BoxCollider>(new { isTrigger = true, size = new Vector3(160, 40, 230) });
-        MapBounds.Add<DealDamageOnLeave>(new { damage = 10, fallAudioClip = Clip("FallSound") });
+        GameObject mapBounds = Networked("MapBounds", new Vector3(50, 115, 65));
+        mapBounds.layer = LayerMask.NameToLayer("Zone");
+        mapBounds.Add<BoxCollider>(new { isTrigger = true, size = new Vector3(160, 40, 230) });
+        mapBounds.Add<DealDamageOnLeave>(new { damage = 10, fallAudioClip = Clip("FallSound") });
         for (int i = 0; i < 4; i++) Make($"Spawnpoint{i}", new Vector3(i * 3 - 3, 100, 0)).Add<Spawnpoint>();
 
         BuildHud();

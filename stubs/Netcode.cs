@@ -73,7 +73,7 @@ namespace Unity.Netcode
                 Debug.Log($"Client {clientId} was not approved");
                 return;
             }
-            var client = new NetworkClient { ClientId = clientId };
+            var client = new NetworkClient();
             connectedClients[clientId] = client;
             connectedClientsList.Add(client);
             if (!response.CreatePlayerObject) return;
@@ -104,7 +104,6 @@ namespace Unity.Netcode
 
     public class NetworkClient
     {
-        public ulong ClientId;
         public NetworkObject PlayerObject;
     }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && destroyed;
         public override int GetHashCode() => id;
-        public override string ToString() => name;
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent, null, null);
@@ -38,7 +37,7 @@ namespace UnityEngine
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => Engine.Find<T>().ToArray();
     }
 
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     public sealed class GameObject : Object
     {
@@ -47,10 +46,8 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
-        {
-            foreach (Type type in components.Where(t => !typeof(Transform).IsAssignableFrom(t))) AddComponent(type);
-        }
+        /// <summary>Of the component types, the stand-in takes the transform's: RectTransform or not.</summary>
+        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform))) { }
 
         internal GameObject(string name, bool rectTransform)
         {
@@ -81,10 +78,9 @@ namespace UnityEngine
             Engine.components.Add(component);
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type)
+        public T AddComponent<T>() where T : Component
         {
-            var component = (Component)Activator.CreateInstance(type, true);
+            var component = (T)Activator.CreateInstance(typeof(T), true);
             Attach(component);
             Engine.Wake(component);
             return component;
@@ -97,7 +93,6 @@ namespace UnityEngine
             T found = GetComponent<T>();
             return found != null || transform.parent == null ? found : transform.parent.gameObject.GetComponentInParent<T>();
         }
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Engine.Subtree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
     }
@@ -111,7 +106,6 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
     }
 

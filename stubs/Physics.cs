@@ -17,7 +17,6 @@ namespace UnityEngine
         public float mass = 1f;
         public float drag;
         public bool useGravity = true;
-        public bool isKinematic;
         public RigidbodyInterpolation interpolation;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
@@ -92,9 +91,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
-        public static Vector3 gravity = new(0f, -9.81f, 0f);
+        private const int DefaultRaycastLayers = ~(1 << 2), AllLayers = ~0;
+        private static readonly Vector3 gravity = new(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true;
         private static readonly HashSet<(int, int)> ignored = new(), ignoredLayers = new();
         private static Dictionary<(int, int), (Collider a, Collider b)> touching = new();
@@ -200,7 +198,7 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             List<Collider> colliders = LiveColliders();
-            foreach (Rigidbody body in Engine.components.OfType<Rigidbody>().Where(b => !b.isKinematic && Engine.Live(b)).ToArray())
+            foreach (Rigidbody body in Engine.components.OfType<Rigidbody>().Where(Engine.Live).ToArray())
             {
                 if (body.useGravity) body.velocity += gravity * dt;
                 if (body.drag > 0f) body.velocity *= Mathf.Clamp01(1f - body.drag * dt);

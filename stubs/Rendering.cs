@@ -8,14 +8,14 @@ using Object = UnityEngine.Object;
 
 namespace UnityEngine
 {
+    /// <summary>A perspective camera with Unity's default 60 degree field of view.</summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
         public static Camera main => Object.FindObjectsByType<Camera>(FindObjectsSortMode.None).FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
 
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            float tan = MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2f), aspect = (float)Screen.width / Screen.height;
+            float tan = MathF.Tan(30f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
             var local = new Vector3((2f * pos.x / Screen.width - 1f) * aspect * tan, (2f * pos.y / Screen.height - 1f) * tan, 1f);
             return new Ray(transform.position, transform.rotation * local);
         }

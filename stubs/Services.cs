@@ -48,9 +48,8 @@ namespace UnityEngine
     {
         /// <summary>The cursor image last set (stand-in: what the screen shows).</summary>
         public static Texture2D currentTexture { get; private set; }
-        public static Vector2 currentHotspot { get; private set; }
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => (currentTexture, currentHotspot) = (texture, hotspot);
-        internal static void Reset() => (currentTexture, currentHotspot) = (null, default);
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => currentTexture = texture;
+        internal static void Reset() => currentTexture = null;
     }
 
     public static class SystemInfo

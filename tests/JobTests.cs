@@ -23,6 +23,18 @@ public class JobTests
         Assert.Contains("spells: [1:GreenFlameIcon*]", screen);
         Assert.Contains("dialog: Grandma left her house", screen);
         Assert.Contains("cursor CrosshairCursor", screen);
+
+        using var game = new Game();
+        WizardPlayer host = game.Local;
+        UserData data = HostSingleton.Instance.GameManager.NetworkServer.GetUserDataByClientId(0);
+        Assert.Equal(-1, data.teamIndex);
+        Assert.Equal(-1, host.TeamIndex.Value);
+        PlayerColorDisplay colours = host.GetComponent<PlayerColorDisplay>();
+        Color first = Game.Field<Color[]>(Game.Field<PlayerColorLookup>(colours, "teamColorLookup"), "teamColors")[0];
+        Assert.Equal(first.ToString(), Game.Field<MeshRenderer[]>(colours, "playerMeshRenderers")[0].material.color.ToString());
+        Assert.Equal(1, Game.Field<SpriteRenderer>(colours, "MinimapPlayerIcon").sortingOrder);
+        game.Run(6f);
+        Assert.Contains("dialog: Pick up coins and spells", game.Show());
     }
 }
 
