@@ -51,8 +51,8 @@ public class CoinSpawner : NetworkBehaviour
     }
 
     /// <summary>
-    /// A point on the ground where nothing on collisionLayer lies; after 40 tries the last point on
-    /// the ground is taken even if taken.
+    /// A point on the ground where nothing on collisionLayer lies; after 40 tries, the last point
+    /// found on the ground, occupied or not.
     /// </summary>
     private Vector3 GetSpawnPoint()
     {
