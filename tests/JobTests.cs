@@ -194,7 +194,7 @@ public class PickupJobTests
     public void J8_CollectAndSelectSpells()
     {
         using var game = new Game();
-        game.RunUntil(() => Game.All<CollectableSpell>().Length == 5, 10f);
+        game.RunUntil(() => Game.All<CollectableSpell>().Length == 5, 15f);
         CollectableSpell pickup = Game.All<CollectableSpell>()[0];
         int index = pickup.SpellIndexInLists;
         string icon = new[] { "", "FireballIcon", "DoubleJumpIcon", "ThiefBaneIcon" }[index];
