@@ -26,7 +26,6 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public abstract Bounds bounds { get; }
 
@@ -124,7 +123,7 @@ namespace UnityEngine
         private static bool Ignored(Collider a, Collider b) =>
             ignored.Contains(Key(a, b)) || ignoredLayers.Contains((Math.Min(a.gameObject.layer, b.gameObject.layer), Math.Max(a.gameObject.layer, b.gameObject.layer)));
 
-        private static List<Collider> LiveColliders() => Engine.components.OfType<Collider>().Where(c => c.enabled && Engine.Live(c)).ToList();
+        private static List<Collider> LiveColliders() => Engine.components.OfType<Collider>().Where(Engine.Live).ToList();
 
         private static IEnumerable<Collider> Queried(int layerMask) =>
             LiveColliders().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && (queriesHitTriggers || !c.isTrigger));
@@ -231,7 +230,7 @@ namespace UnityEngine
             foreach (var pair in before.Where(p => !now.ContainsKey(p.Key) && Alive(p.Value.a) && Alive(p.Value.b))) Notify("OnTriggerExit", pair.Value.a, pair.Value.b);
         }
 
-        private static bool Alive(Collider c) => c.enabled && Engine.Live(c);
+        private static bool Alive(Collider c) => Engine.Live(c);
 
         private static void Notify(string message, Collider a, Collider b)
         {
