@@ -89,14 +89,18 @@ public class KillerLogSpawner : NetworkBehaviour
     {
         if (spawnedLog != null)
         {
-            // The flags are cleared only when a spawned log is destroyed, which lets the next
-            // GameStarted spawn a new one.
+            // The flags are cleared when the spawned log is destroyed, or below when it already
+            // destroyed itself, which lets the next GameStarted spawn a new one.
             if (spawnedLog.GetComponent<NetworkObject>().IsSpawned)
             {
                 Destroy(spawnedLog);
                 spawnedLog = null;
                 logAlreadySpawed = false;
             }
+        }
+        else
+        {
+            logAlreadySpawed = false;
         }
     }
 

@@ -18,7 +18,7 @@ public class PlayersInZoneManager : NetworkBehaviour
 
         if (col.attachedRigidbody.TryGetComponent(out WizardPlayer player))
         {
-            playerList.Add(player);
+            if (!playerList.Contains(player)) playerList.Add(player);
             CheckAllPlayersReady();
         }
     }

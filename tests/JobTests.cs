@@ -88,6 +88,17 @@ public class RaceJobTests
     [Fact]
     public void J4_HostStartsTheRace()
     {
+        using (var two = new Game())
+        {
+            two.Do("join Bob");
+            WizardPlayer alice = two.Local;
+            Vector3 home = alice.transform.position, zone = new Vector3(100, 101, 100);
+            two.Put(alice, zone);
+            two.Put(alice, home);
+            two.Put(alice, zone);
+            Assert.False(two.Scene.GameStateManager.AllPlayersInReadyZoneTriggered.Value);
+        }
+
         using var game = new Game();
         WizardPlayer host = game.Local;
         host.Health.TakeDamage(30);
@@ -361,6 +372,16 @@ public class WorldJobTests
         Assert.NotEqual(roll, trunk.localRotation);
         game.Run(7f);
         Assert.Empty(Game.All<MoveTowardsPositions>());
+
+        game.Put(game.Local, Game.All<HouseKeys>().Single().transform.position);
+        game.Run(7.1f);
+        Assert.Equal(GameState.GameEnded, game.Scene.GameStateManager.gameState.Value);
+        game.Do("join Bob", "join Carol");
+        game.Put(game.Player(1), new Vector3(100, 101, 100));
+        game.Put(game.Player(2), new Vector3(100, 101, 100));
+        game.Run(5.2f);
+        Assert.Equal(GameState.GameStarted, game.Scene.GameStateManager.gameState.Value);
+        Assert.Single(Game.All<MoveTowardsPositions>());
     }
 
     [Fact]
