@@ -18,6 +18,7 @@ public class GameStateManager : NetworkBehaviour
     [SerializeField] AudioClip playerWinClip;
 
     private float StartGameCountDownTimer;
+    private bool gameStartedHandled;
     
     public NetworkVariable<GameState> gameState = new NetworkVariable<GameState>(GameState.WaitingForPlayers, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
     public NetworkVariable<float> DedicatedServerCountdownTimer = new NetworkVariable<float>(0f, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
@@ -149,6 +150,7 @@ public class GameStateManager : NetworkBehaviour
     {
         if (newValue)
         {
+            gameStartedHandled = false;
             // Only the server advances the state, after the same 5 s delay the local countdown
             // shows.
             if (IsServer)
@@ -178,6 +180,9 @@ public class GameStateManager : NetworkBehaviour
     
     private void HandleGameStarted()
     {
+        // The countdown's end and the change to GameStarted both call this; only the first one acts.
+        if (gameStartedHandled) return;
+        gameStartedHandled = true;
         SoundFXManager.instance.PlaySoundFXClip(gameStartedClip, transform, 1f);
         statusText.text = "GO!";
         // Text stays up 3 seconds after GO! before hiding.
