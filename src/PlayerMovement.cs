@@ -54,9 +54,9 @@ public class PlayerMovement : NetworkBehaviour
     {
         if (IsServer) { MaxJumpsInMidair.Value = 1; }
 
-        if (!IsOwner) { return; }
-
         GetFloorDetectionRange();
+
+        if (!IsOwner) { return; }
 
         inputReader.MoveEvent += HandleMove;
         inputReader.JumpEvent += HandleJump;
