@@ -110,6 +110,7 @@ public class ThiefAI : NetworkBehaviour
     }
 
     private bool isExternalImpulseActive = false;
+    private Coroutine recovery;
 
     public void ApplyImpulse(Vector3 movement, float knockbackRecoveryTime)
     {
@@ -119,15 +120,16 @@ public class ThiefAI : NetworkBehaviour
             isExternalImpulseActive = true;
 
             // Disable NavMeshAgent temporarily to avoid conflicts with manual forces
-            Agent.isStopped = true;
+            if (Agent.enabled) Agent.isStopped = true;
             // The agent is turned off so the physics impulse is not overwritten by navigation.
             Agent.enabled = false;
 
             // Apply external impulse
             rb.AddForce(movement, ForceMode.Impulse);
 
-            // Start recovery coroutine
-            StartCoroutine(RecoverFromExternalImpulse(knockbackRecoveryTime));
+            // Start recovery coroutine; a newer knockback replaces the running one's recovery time
+            if (recovery != null) StopCoroutine(recovery);
+            recovery = StartCoroutine(RecoverFromExternalImpulse(knockbackRecoveryTime));
         }
     }
 
