@@ -26,7 +26,7 @@ public class CollectableSpellSpawner : NetworkBehaviour
 
         collectableSpellRadius = spellPrefabList[0].GetComponent<SphereCollider>().radius * 15;
 
-        SpawnCollectableSpellsAsync(); // Se ejecuta de forma asíncrona en segundo plano.
+        SpawnCollectableSpellsAsync().ContinueWith(task => Debug.LogException(task.Exception), TaskContinuationOptions.OnlyOnFaulted); // Se ejecuta de forma asíncrona en segundo plano.
     }
 
     private async Task SpawnCollectableSpellsAsync()

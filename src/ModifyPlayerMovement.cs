@@ -23,6 +23,6 @@ public class ModifyPlayerMovement : MonoBehaviour
 
     private void OnDestroy()
     {
-        playerMovement.ModifyMaxJumpsInAir(1);
+        if (playerMovement != null) playerMovement.ModifyMaxJumpsInAir(1);
     }
 }

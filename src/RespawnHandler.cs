@@ -12,6 +12,7 @@ public class RespawnHandler : NetworkBehaviour
     [SerializeField] private WizardPlayer playerPrefab;
 
     private List<WizardPlayer> alivePlayers = new List<WizardPlayer>();
+    private Dictionary<WizardPlayer, System.Action<Health>> dieHandlers = new Dictionary<WizardPlayer, System.Action<Health>>();
     private Vector3 gameStartedPosition = new Vector3(100, 100, 100);
     public override void OnNetworkSpawn()
     {
@@ -44,14 +45,15 @@ public class RespawnHandler : NetworkBehaviour
     {
         alivePlayers.Add(player);
 
-        // Every call adds a separate handler to OnDie for this player.
-        player.Health.OnDie += (Health health) => HandlePlayerDie(player);
+        // Every call adds a separate handler to OnDie for this player, kept so despawn can remove it.
+        dieHandlers[player] = (Health health) => HandlePlayerDie(player);
+        player.Health.OnDie += dieHandlers[player];
 
     }
     private void HandlePlayerDespawned(WizardPlayer player)
     {
         alivePlayers.Remove(player);
-        player.Health.OnDie -= (Health health) => HandlePlayerDie(player);
+        if (dieHandlers.Remove(player, out System.Action<Health> handler)) player.Health.OnDie -= handler;
 
     }
 
