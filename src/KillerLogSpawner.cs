@@ -11,7 +11,7 @@ public class KillerLogSpawner : NetworkBehaviour
     private GameObject logInstanced;
     private GameObject spawnedLog;
     public List<GameObject> logPositions = new List<GameObject>();
-    private bool logAlreadySpawed = false;
+    private bool logAlreadySpawned = false;
 
     public override void OnNetworkSpawn()
     {
@@ -29,7 +29,7 @@ public class KillerLogSpawner : NetworkBehaviour
             case GameState.GameStarted:
                 // The flag stops a repeated GameStarted from spawning a second log until the
                 // current one is destroyed.
-                if (!logAlreadySpawed)
+                if (!logAlreadySpawned)
                 {
                     SpawnLog();
                 }
@@ -44,7 +44,7 @@ public class KillerLogSpawner : NetworkBehaviour
                 break;
 
             case GameState.GameEnded:
-                if (logAlreadySpawed)
+                if (logAlreadySpawned)
                 {
                     DestroyLog();
                 }
@@ -55,13 +55,13 @@ public class KillerLogSpawner : NetworkBehaviour
 
     private void SpawnLog()
     {
-        GameObject birdly = Instantiate(LogPrefab, logSpawnpoint.position, Quaternion.identity);
+        GameObject log = Instantiate(LogPrefab, logSpawnpoint.position, Quaternion.identity);
 
-        birdly.TryGetComponent(out MoveTowardsPositions moveTowards);
+        log.TryGetComponent(out MoveTowardsPositions moveTowards);
 
-        logInstanced = birdly;
+        logInstanced = log;
 
-        logAlreadySpawed = true;
+        logAlreadySpawned = true;
 
         // Waypoints are copied into the mover in list order before the log is spawned on the
         // network.
@@ -71,16 +71,16 @@ public class KillerLogSpawner : NetworkBehaviour
         }
 
 
-        NetworkObject nObj = birdly.GetComponent<NetworkObject>();
+        NetworkObject nObj = log.GetComponent<NetworkObject>();
 
         nObj.Spawn(false);
         
 
-        spawnedLog = birdly;
+        spawnedLog = log;
 
         // Teleports after spawning so clients start the log at the spawn point instead of
         // interpolating from elsewhere.
-        birdly.GetComponent<NetworkTransform>().Teleport(logSpawnpoint.position, Quaternion.identity, birdly.transform.localScale);
+        log.GetComponent<NetworkTransform>().Teleport(logSpawnpoint.position, Quaternion.identity, log.transform.localScale);
 
 
     }
@@ -95,12 +95,12 @@ public class KillerLogSpawner : NetworkBehaviour
             {
                 Destroy(spawnedLog);
                 spawnedLog = null;
-                logAlreadySpawed = false;
+                logAlreadySpawned = false;
             }
         }
         else
         {
-            logAlreadySpawed = false;
+            logAlreadySpawned = false;
         }
     }
 

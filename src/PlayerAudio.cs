@@ -58,10 +58,10 @@ public class PlayerAudio : NetworkBehaviour
     {
         SoundFXManager.instance.PlaySoundFXClip(ReloadDownAudio, transform, 1f);
     }
-    private void HandleReloadUpAudioEvent(float obj)
+    private void HandleReloadUpAudioEvent(float reloadUpTime)
     {
-        // obj is the seconds the upward stroke took; 0.35 s or less plays the faster reload clip.
-        if(obj <= 0.35f)
+        // reloadUpTime is the seconds the upward stroke took; 0.35 s or less plays the faster reload clip.
+        if(reloadUpTime <= 0.35f)
         {
             SoundFXManager.instance.PlaySoundFXClip(ReloadUpFasterAudio, transform, 1f);
         }
