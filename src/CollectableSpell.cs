@@ -28,9 +28,7 @@ public class CollectableSpell : NetworkBehaviour
     [ServerRpc(RequireOwnership = false)]
     private void CollectServerRpc(ulong collectorClientId, ServerRpcParams serverRpcParams = default)
     {
-        var netManager = NetworkManager;
-
-        if (netManager is null || !netManager.IsListening) return;
+        if (NetworkManager is null || !NetworkManager.IsListening) return;
 
         ulong senderClientId = serverRpcParams.Receive.SenderClientId;
 

@@ -14,9 +14,8 @@ public class ModifyPlayerMovement : MonoBehaviour
         {
             if (player.OwnerClientId == spell.OwnerPlayer)
             {
-                player.TryGetComponent(out PlayerMovement plrMovement);
-                playerMovement = plrMovement;
-                plrMovement.ModifyMaxJumpsInAir(2);
+                player.TryGetComponent(out playerMovement);
+                playerMovement.ModifyMaxJumpsInAir(2);
             }
         }
     }

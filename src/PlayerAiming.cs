@@ -249,7 +249,7 @@ public class PlayerAiming : NetworkBehaviour
     }
     private void AimToCursor()
     {
-        Ray ray = Camera.main.ScreenPointToRay((Vector3)aimScreenPosition);
+        Ray ray = Camera.main.ScreenPointToRay(aimScreenPosition);
 
 
         //Crear mascara para ignorar raycast

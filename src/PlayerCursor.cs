@@ -16,7 +16,7 @@ public class PlayerCursor : NetworkBehaviour
         if (!IsOwner) { return; }
 
         inputReader.EscapeEvent += HandleEscape;
-        Cursor.SetCursor(CrosshairCursor, new Vector2((CrosshairCursor.width / 2), (CrosshairCursor.height / 2)), CursorMode.Auto);
+        Cursor.SetCursor(CrosshairCursor, new Vector2(CrosshairCursor.width / 2, CrosshairCursor.height / 2), CursorMode.Auto);
     }
     public override void OnNetworkDespawn()
     {
@@ -50,19 +50,19 @@ public class PlayerCursor : NetworkBehaviour
         }
         else if (playerAiming.isRotatingLeft)
         {
-            Cursor.SetCursor(leftArrowCursor, new Vector2((leftArrowCursor.width / 2), ((leftArrowCursor.height / 2))), CursorMode.Auto);
+            Cursor.SetCursor(leftArrowCursor, new Vector2(leftArrowCursor.width / 2, leftArrowCursor.height / 2), CursorMode.Auto);
         }
         else if (playerAiming.isRotatingRight)
         {
-            Cursor.SetCursor(rightArrowCursor, new Vector2((rightArrowCursor.width / 2), ((rightArrowCursor.height / 2))), CursorMode.Auto);
+            Cursor.SetCursor(rightArrowCursor, new Vector2(rightArrowCursor.width / 2, rightArrowCursor.height / 2), CursorMode.Auto);
         }
         else if (playerAiming.IsReloaded)
         {
-            Cursor.SetCursor(redCrosshairCursor, new Vector2((redCrosshairCursor.width / 2), (redCrosshairCursor.height / 2)), CursorMode.Auto);
+            Cursor.SetCursor(redCrosshairCursor, new Vector2(redCrosshairCursor.width / 2, redCrosshairCursor.height / 2), CursorMode.Auto);
         }
         else
         {
-            Cursor.SetCursor(CrosshairCursor, new Vector2((CrosshairCursor.width / 2), (CrosshairCursor.height / 2)), CursorMode.Auto);
+            Cursor.SetCursor(CrosshairCursor, new Vector2(CrosshairCursor.width / 2, CrosshairCursor.height / 2), CursorMode.Auto);
         }
     }
 }

@@ -216,7 +216,7 @@ public class PlayerMovement : NetworkBehaviour
 
         // Interpolation is switched off during the teleport; the disposable object is expected to
         // restore it at the end of the using block.
-        using (var disposable = new DisposableRigidbodyInterpolation(rb, RigidbodyInterpolation.None))
+        using (new DisposableRigidbodyInterpolation(rb, RigidbodyInterpolation.None))
         {
             Vector3 position = FindEmptyPosition(gameStartedPosition);
             transform.position = position;

@@ -103,7 +103,7 @@ public class SpectatorHUD : MonoBehaviour
                             // itself.
                             if (NetworkManager.Singleton.LocalClientId == winnerId)
                             {
-                                ChangeTexts($"You won the inheritance!", 
+                                ChangeTexts("You won the inheritance!", 
                                             "Grandma would be happy");
                                 Debug.Log("You won!");
                             }

@@ -18,7 +18,7 @@ public class SpellDealDamageOnContact : MonoBehaviour
         if (spell.TeamIndex != -1)
         {
             // A team index of -1 skips this check, so the spell can hurt players on any team.
-            if (col.attachedRigidbody.TryGetComponent<WizardPlayer>(out WizardPlayer eventPlayer))
+            if (col.attachedRigidbody.TryGetComponent(out WizardPlayer eventPlayer))
             {
                 if (eventPlayer.TeamIndex.Value == spell.TeamIndex)
                 {
@@ -28,7 +28,7 @@ public class SpellDealDamageOnContact : MonoBehaviour
         }
         
         // Targets without Health take no damage.
-        if (col.attachedRigidbody.TryGetComponent<Health>(out Health health))
+        if (col.attachedRigidbody.TryGetComponent(out Health health))
         {
             health.TakeDamage(damage);
         }

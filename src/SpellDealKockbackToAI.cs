@@ -14,7 +14,7 @@ public class SpellDealKockbackToAI : MonoBehaviour
         // Colliders without an attached rigidbody are ignored.
         if (col.attachedRigidbody == null) return;
 
-        if (col.attachedRigidbody.TryGetComponent<ThiefAI>(out ThiefAI ai))
+        if (col.attachedRigidbody.TryGetComponent(out ThiefAI ai))
         {
             // The push follows the spell's facing, not the contact point.
             Vector3 direction = transform.forward;

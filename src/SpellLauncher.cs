@@ -79,9 +79,7 @@ public class SpellLauncher : NetworkBehaviour
     [ServerRpc]
     private void PrimaryFireServerRpc(Vector3 spawnPos, Vector3 direction, int spellSelected, ServerRpcParams serverRpcParams = default)
     {
-        var netManager = NetworkManager;
-
-        if (netManager is null || !netManager.IsListening) return;
+        if (NetworkManager is null || !NetworkManager.IsListening) return;
 
         if (spellSelected != 0 && !playerSpellInventory.SpellsInPossesion.Exists(spell => spell.SpellIndexInLists == spellSelected))
         {
@@ -120,9 +118,7 @@ public class SpellLauncher : NetworkBehaviour
     [ClientRpc]
     private void SpawnDummySpellClientRpc(Vector3 spawnPos, Vector3 direction, int teamIndex, int spellSelected, ulong ownerClientId)
     {
-        var netManager = NetworkManager;
-
-        if (netManager is null || !netManager.IsListening) return;
+        if (NetworkManager is null || !NetworkManager.IsListening) return;
         if (IsOwner) return;
 
         SpawnDummySpell(spawnPos, direction, teamIndex, spellSelected, ownerClientId);
